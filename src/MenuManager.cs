@@ -164,7 +164,7 @@ public class MenuManager : MonoBehaviour {
                 PausePressed();
             }
         }
-		if (!_LoadScreen.activeSelf && _GameScreen2.activeSelf) {
+		else if (!_LoadScreen.activeSelf && _GameScreen2.activeSelf) {
             // increment timer
 			_LevelTimer += Time.deltaTime;
 			if (_TimeLabel) {
@@ -281,6 +281,7 @@ public class MenuManager : MonoBehaviour {
     }
 
     public void PlayAgain() {
+        _WinScreen.SetActive(false);
         LoadLevel(_LevelNumber);
     }
 
