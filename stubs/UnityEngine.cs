@@ -334,9 +334,10 @@ public static class Engine {
                 Step(r);
             }
         }
+        List<Collider> colliders = Components<Collider>();
         foreach (Rigidbody body in Components<Rigidbody>()) {
             body.transform.position += body.isKinematic ? Vector3.zero : body.velocity * Time.deltaTime;
-            foreach (Collider c in Components<Collider>()) {
+            foreach (Collider c in colliders) {
                 if (!c.isTrigger || !c.enabled || !c.Contains(body.transform.position)) {
                     inside.Remove((body, c));
                 }
