@@ -269,7 +269,7 @@ public class MenuManager : MonoBehaviour {
         if (_RestartTimer >= 1) {
             RestartCourse();
         }
-        else {
+        else if (_RestartTimer >= 0) {
             Restart();
         }
         _RestartTimer = -1f;

@@ -126,8 +126,11 @@ public class GameTests {
         Scene.Wait(5.5f);
         Assert.Equal(15f, Bike.position.x);
         Assert.InRange(m._LevelTimer, time, time + 0.5f);
-        m.RestartCourse();
-        Scene.Wait(5.5f);
+        m.RestartButtonStart();
+        Scene.Wait(1.5f);
+        m.RestartButtonEnd();
+        Scene.Wait(5f);
+        Assert.Single(GameObject.FindGameObjectsWithTag("Player"));
         Assert.Equal(0f, Bike.position.x);
         Assert.InRange(m._LevelTimer, 0f, 0.5f);
     }
