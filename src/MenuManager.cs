@@ -144,8 +144,7 @@ public class MenuManager : MonoBehaviour {
         yield return new WaitForSeconds(0.1f);
 
         for (int i = 0; i < _NumberLevels; i++) {
-            GameObject o;
-            o = Instantiate(_LevelButtonPrefab) as GameObject;
+            GameObject o = Instantiate(_LevelButtonPrefab);
             o.transform.SetParent(_LevelButtonsContainer.transform, false);
             o.GetComponent<LevelButtonScript>().SetLevelNumber(i + 1);
         }
